@@ -47,6 +47,16 @@ namespace MMDIKBakerLibrary.Misc
             NaN = false;
         }
 
+        public static Vector3 operator +(Vector3 value1, Vector3 value2)
+        {
+            return new Vector3(value1.X + value2.X, value1.Y + value2.Y, value1.Z + value2.Z);
+        }
+
+        public static Vector3 operator -(Vector3 value1, Vector3 value2)
+        {
+            return new Vector3(value1.X - value2.X, value1.Y - value2.Y, value1.Z - value2.Z);
+        }
+
         /// <summary>
         /// <paramref name="amount"/>だけ、<paramref name="value1"/>から<paramref name="value2"/>に補完する。
         /// </summary>
