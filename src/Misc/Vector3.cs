@@ -88,7 +88,7 @@ namespace MMDIKBakerLibrary.Misc
         {
             // The doubled products build the rotation matrix of a unit quaternion; a non-unit
             // rotation also scales the vector.
-            decimal x = rotation.X * rotation.X * 2;
+            decimal xx = rotation.X * rotation.X * 2;
             decimal xy = rotation.X * rotation.Y * 2;
             decimal xz = rotation.X * rotation.Z * 2;
             decimal wx = rotation.W * rotation.X * 2;
@@ -100,8 +100,8 @@ namespace MMDIKBakerLibrary.Misc
             // Expanded rotation matrix applied to the vector, in the same layout as the row-vector
             // matrix transform below.
             result.X = value.X * (1 - yy - zz) + value.Y * (xy - wz) + value.Z * (xz + wy);
-            result.Y = value.X * (xy + wz) + value.Y * (1 - x - zz) + value.Z * (yz - wx);
-            result.Z = value.X * (xz - wy) + value.Y * (yz + wx) + value.Z * (1 - x - yy);
+            result.Y = value.X * (xy + wz) + value.Y * (1 - xx - zz) + value.Z * (yz - wx);
+            result.Z = value.X * (xz - wy) + value.Y * (yz + wx) + value.Z * (1 - xx - yy);
             result.NaN = false;
         }
 
