@@ -28,15 +28,13 @@ namespace MMDIKBakerLibrary.Motion
                 boneFrames[i].Curve = new Misc.BezierCurve[4];
                 for (int j = 0; j < boneFrames[i].Curve.Length; j++)
                 {
-                    Misc.BezierCurve t = default(Misc.BezierCurve);
                     // Stored interpolation bytes are scaled into 0..1 by dividing by 128, so 64
                     // becomes 0.5.
-                    t.v1 = new Misc.Vector2(input.Motions[i].Interpolation[0][0][j] / 128f, input.Motions[i].Interpolation[0][1][j] / 128f);
-                    t.v2 = new Misc.Vector2(input.Motions[i].Interpolation[0][2][j] / 128f, input.Motions[i].Interpolation[0][3][j] / 128f);
-                    boneFrames[i].Curve[j] = t;
+                    boneFrames[i].Curve[j].v1 = new Misc.Vector2(input.Motions[i].Interpolation[0][0][j] / 128f, input.Motions[i].Interpolation[0][1][j] / 128f);
+                    boneFrames[i].Curve[j].v2 = new Misc.Vector2(input.Motions[i].Interpolation[0][2][j] / 128f, input.Motions[i].Interpolation[0][3][j] / 128f);
                 }
                 // The source format has no scale, so every key gets unit scale.
-                boneFrames[i].Scales = new Misc.Vector3(1, 1, 1);
+                boneFrames[i].Scales = Misc.Vector3.One;
                 boneFrames[i].Location = new Misc.Vector3((decimal)input.Motions[i].Location[0], (decimal)input.Motions[i].Location[1],(decimal)input.Motions[i].Location[2]);
                 boneFrames[i].Quatanion = new Misc.Quaternion((decimal)input.Motions[i].Quatanion[0], (decimal)input.Motions[i].Quatanion[1],(decimal)input.Motions[i].Quatanion[2], (decimal)input.Motions[i].Quatanion[3]);
                 // Source quaternions may be slightly off unit length after the float-to-decimal
