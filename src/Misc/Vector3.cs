@@ -194,7 +194,6 @@ namespace MMDIKBakerLibrary.Misc
             Z /= (decimal)Math.Sqrt((double)val);
             // The NaN flag is not cleared on success, so a vector flagged earlier stays flagged
             // after a later successful normalize.
-            return;
         }
     }
 }
